@@ -131,7 +131,7 @@ namespace Vector.CANalyzer.TypeLibGenerator
             else
             {
                 providerOptions.Add("CompilerVersion", "v4.0");
-                dlldir = v40 + "\\";
+                dlldir = v40;
             }
 
             assemblies[4] = Path.Combine(runtimeDir, dlldir, "Vector.CANoe.Threading.dll");
@@ -141,6 +141,7 @@ namespace Vector.CANalyzer.TypeLibGenerator
 
             // Collect compiler options .
             compilerParameters.CompilerOptions = "/optimize";
+            compilerParameters.IncludeDebugInformation = GenerateDebugInfo;
 
             compilerParameters.GenerateInMemory = false;
             compilerParameters.GenerateExecutable = false;

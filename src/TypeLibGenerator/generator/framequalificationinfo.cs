@@ -1,5 +1,4 @@
 using System.Security.Cryptography;
-using Vector.CANalyzer.BasicTypes;
 
 
 namespace Vector.CANalyzer.TypeLibGenerator

@@ -1,6 +1,5 @@
 using System;
 using System.Security.Cryptography;
-using Vector.CANalyzer.BasicTypes;
 
 
 namespace Vector.CANalyzer.TypeLibGenerator

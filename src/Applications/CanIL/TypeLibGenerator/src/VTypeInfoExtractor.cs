@@ -7,7 +7,6 @@ using System.Globalization;
 using Vector.CANoe.Runtime.Internal.DBElements;
 using Vector.COMdbLib;
 
-using Env = Vector.COMdbLib.Environment;
 using Thread = System.Threading.Thread;
 
 namespace Vector.CANalyzer.TypeLibGenerator
