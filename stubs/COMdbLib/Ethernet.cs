@@ -104,7 +104,7 @@ namespace Vector.COMdbLib
     public class IEthernetIPv4Address : ICOMdbLibObject
     {
         /// <summary>
-        /// The address in network byte order.
+        /// The address as a number, its first byte the highest.
         /// </summary>
         public uint IPv4AddressAsUINT { get; set; }
     }
