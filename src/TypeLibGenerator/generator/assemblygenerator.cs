@@ -34,9 +34,10 @@ namespace Vector.CANalyzer.TypeLibGenerator
         /// </summary>
         private readonly Dictionary<object, string> mElementNames = new Dictionary<object, string>();
 
+        /// <summary>
+        /// The statements of the cluster class's constructor; null without a cluster.
+        /// </summary>
         private StringBuilder mClusterCode;
-
-        private bool mHasCluster;
 
         private bool mHasCaplFunctions;
 
@@ -154,7 +155,6 @@ namespace Vector.CANalyzer.TypeLibGenerator
                 return;
             }
 
-            mHasCluster = true;
             mClusterCode = new StringBuilder();
             foreach (IECU ecu in cluster.GetEcus())
             {
@@ -244,7 +244,7 @@ namespace Vector.CANalyzer.TypeLibGenerator
             }
             WriteSource(mOutputFile + ".cs", code.ToString());
 
-            if (mHasCluster)
+            if (mClusterCode != null)
             {
                 WriteSource(mOutputFile + ".UniqueIdentifier.cs", ReadInbuiltSource("UniqueIdentifier.cs"));
             }
