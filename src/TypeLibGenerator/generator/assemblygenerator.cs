@@ -353,11 +353,17 @@ namespace Vector.CANalyzer.TypeLibGenerator
 
                 List<string> parameters = new List<string>();
                 List<string> arguments = new List<string>();
+                bool validParameters = true;
                 foreach (CaplParamInfo parameter in function.GetParameters())
                 {
-                    CSharpLanguageHelper.Instance.IsValidName(parameter.Name);
+                    validParameters &= CSharpLanguageHelper.Instance.IsValidName(parameter.Name);
                     parameters.Add((parameter.IsLocalType ? enumNamespace + "." : "") + parameter.DataType + (parameter.IsArrayType ? "[] " : " ") + parameter.Name);
                     arguments.Add(string.IsNullOrEmpty(parameter.Accessor) ? parameter.Name : parameter.Name + "." + parameter.Accessor);
+                }
+
+                if (!validParameters)
+                {
+                    continue;
                 }
 
                 string returnType = function.GetReturnTypeString(enumNamespace);
