@@ -1,6 +1,3 @@
-using System.Security.Cryptography;
-
-
 namespace Vector.CANalyzer.TypeLibGenerator
 {
     struct FrameQualificationInfo

@@ -1,16 +1,10 @@
 using System;
 using System.IO;
-using System.Security.Cryptography;
-using System.Collections;
 using System.Reflection;
 using System.Text;
 using System.Collections.Generic;
 using System.Linq;
-using System.CodeDom;
-using System.CodeDom.Compiler;
-using Vector.CANoe.Runtime.Internal.DBElements;
 using Vector.CANoe.Runtime.Internal;
-using Vector.Tools.Internal;
 
 namespace Vector.CANalyzer.TypeLibGenerator
 {

@@ -1,9 +1,5 @@
 using System;
-using System.Security.Cryptography;
 using System.Collections.Generic;
-using System.CodeDom;
-using System.CodeDom.Compiler;
-using Vector.CANoe.TFS.Internal;
 
 
 namespace Vector.CANalyzer.TypeLibGenerator

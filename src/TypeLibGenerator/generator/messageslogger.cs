@@ -1,10 +1,4 @@
-using System;
-using System.Security.Cryptography;
 using System.Collections.Generic;
-using System.CodeDom.Compiler;
-using Vector.Tools.Internal;
-using System.CodeDom;
-using System.Linq;
 
 
 namespace Vector.CANalyzer.TypeLibGenerator

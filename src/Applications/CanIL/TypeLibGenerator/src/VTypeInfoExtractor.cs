@@ -7,8 +7,6 @@ using System.Globalization;
 using Vector.CANoe.Runtime.Internal.DBElements;
 using Vector.COMdbLib;
 
-using Thread = System.Threading.Thread;
-
 namespace Vector.CANalyzer.TypeLibGenerator
 {
     internal class VTypeInfoExtractor : ITypeInfoExtractor
