@@ -155,7 +155,6 @@ namespace Vector.CANalyzer.TypeLibGenerator
             {
                 if (reader.IsStartElement("return"))
                 {
-                    String returnName = reader.GetAttribute("name");
                     String returnTypeString = reader.GetAttribute("type");
                     if (returnTypeString == null)
                     {

@@ -86,8 +86,7 @@ namespace Vector.CANalyzer.TypeLibGenerator
             {
                 using (StreamReader reader = new StreamReader(fileName))
                 {
-                    string result = reader.ReadLine();
-                    return result;
+                    return reader.ReadLine();
                 }
             }
             catch (Exception)

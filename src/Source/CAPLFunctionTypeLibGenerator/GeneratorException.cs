@@ -95,7 +95,7 @@ namespace Vector.CANalyzer.TypeLibGenerator
             : base(info, context)
         {
             // Reset the property value using the GetValue method.
-            mSymbol = (String)info.GetString("DuplicateSymbol");
+            mSymbol = info.GetString("DuplicateSymbol");
         }
 
         #endregion

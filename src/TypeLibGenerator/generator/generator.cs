@@ -31,7 +31,7 @@ namespace Vector.CANalyzer.TypeLibGenerator
                 if (obj.ChannelMask > int.MaxValue)
                 {
                     // use uint64 to int32 hash, because all possible uint64 numbers are too big to get unique comparable int32 numbers
-                    hashCode = int.MaxValue - (int)(((long)(uint)((int)obj.BusType)) ^ (obj.ChannelMask >> 32));
+                    hashCode = int.MaxValue - (int)(((uint)((int)obj.BusType)) ^ (obj.ChannelMask >> 32));
                 }
                 else
                 {
@@ -426,9 +426,7 @@ namespace Vector.CANalyzer.TypeLibGenerator
             AssemblyGenerator assemblyGenerator = CreateAssemblyGenerator(outputFile, DotNetVersion);
             try
             {
-                Cluster cluster = null;
-                long discard = extractor.ExtractEthernetClusterInformation(ref cluster);
-                ethernetClusterInfo = cluster;
+                long discard = extractor.ExtractEthernetClusterInformation(ref ethernetClusterInfo);
                 if (discard < 0)
                 {
                     throw new GeneratorException("Internal error while processing database file " + fileName + "!");
@@ -515,11 +513,10 @@ namespace Vector.CANalyzer.TypeLibGenerator
                 float percent = 0;
                 float previousFilePercent = 0;
 
-                long mode = (int)NamespaceMode;
-                bool specialExportModes = (mode >= 8 && mode <= 15);
+                bool specialExportModes = (NamespaceMode >= NamespaceMode.OnlyNetworkName && NamespaceMode <= NamespaceMode.Full);
 
                 // we need to generate ethernet cluster at first time because it can be used as a parameter on frame
-                assemblyGenerator.GenerateEthernetCluster(ethernetClusterInfo as Cluster);
+                assemblyGenerator.GenerateEthernetCluster(ethernetClusterInfo);
 
                 // Generate Signals
                 for (int i = 0; i < nrOfSignals; i++)

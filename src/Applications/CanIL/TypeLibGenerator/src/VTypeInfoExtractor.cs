@@ -422,9 +422,7 @@ namespace Vector.CANalyzer.TypeLibGenerator
 							}
 							valueTables.Add(valueTable);
 
-							SignalQualificationInfo siTemp = sigInfos[sigInfos.Count - 1];
-
-							siTemp.valueType = type;
+							si.valueType = type;
 
 							// Update frame information
 							if (fTypeInfos != null)
@@ -515,7 +513,6 @@ namespace Vector.CANalyzer.TypeLibGenerator
                 return 0;
             }
 
-            uint count = 0;
             foreach (IEnvVar system in mDBHandle.EnvVars)
             {
                 int inumType = 0;
@@ -567,8 +564,6 @@ namespace Vector.CANalyzer.TypeLibGenerator
                 }
 
                 typeInfos.Add(new DBEVOrSignalInfo(name1, id, inumType, valueTable));
-
-                ++count;
             }
 
             return 0;
@@ -1277,8 +1272,7 @@ namespace Vector.CANalyzer.TypeLibGenerator
                     else
                     {
                         uint ttl = (uint)(iProvinstance.ServiceDiscoveryServerParameter != null ? (int)iProvinstance.ServiceDiscoveryServerParameter.TTL : 0);
-                        ServiceInterface serviceInterface = null;
-                        serviceInterface = ExtractServiceInterface(iProvinstance.ServiceInterface);
+                        ServiceInterface serviceInterface = ExtractServiceInterface(iProvinstance.ServiceInterface);
                         if (serviceInterface != null)
                         {
                             provInstance = new ServiceInstance(Convert.ToUInt16(iProvinstance.InstanceID), ttl, serviceInterface);
@@ -1311,8 +1305,7 @@ namespace Vector.CANalyzer.TypeLibGenerator
                     else
                     {
                         uint ttl = (uint)(iConsinstance.ServiceDiscoveryClientParameter != null ? (int)iConsinstance.ServiceDiscoveryClientParameter.TTL : 0);
-                        ServiceInterface serviceInterface = null;
-                        serviceInterface = ExtractServiceInterface(iConsinstance.ServiceInterface);
+                        ServiceInterface serviceInterface = ExtractServiceInterface(iConsinstance.ServiceInterface);
                         if (serviceInterface != null)
                         {
                             consInstance = new ServiceInstance(Convert.ToUInt16(iConsinstance.InstanceID), ttl, serviceInterface);
