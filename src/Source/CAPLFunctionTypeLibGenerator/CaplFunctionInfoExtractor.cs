@@ -12,7 +12,7 @@ namespace Vector.CANalyzer.TypeLibGenerator
 		{
             if (libraryInfoFile == null)
 			{
-				throw new ArgumentNullException("libraryInfoPath");
+				throw new ArgumentNullException("libraryInfoFile");
 			}
 			try
 			{

@@ -5,10 +5,10 @@ namespace Vector.CANalyzer.TypeLibGenerator
   /// <summary>
   /// Interface defines the following functions of a type info extractor:
   /// OpenDBFile()
-  /// SetNamespacemode()
-  /// ExtractSignalInfo
+  /// SetNamespaceMode()
+  /// ExtractSignalInfos
   /// ExtractEVInfos
-  /// ExtraceValuwTables
+  /// ExtractValueTableInfos
   /// CloseDBFile()
   /// </summary>
   internal interface ITypeInfoExtractor

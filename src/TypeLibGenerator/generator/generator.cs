@@ -206,8 +206,8 @@ namespace Vector.CANalyzer.TypeLibGenerator
                             progressEventArgs.Message = "Generating Classes";
                             InformOfProgress(progressEventArgs);
 
-                            float nrOfElementsP = 100.0f / nrOfElements;
-                            float nrOfElementsPpercentFunctionsAndClasses = nrOfElementsP * 0.66666666f;
+                            float percentPerElement = 100.0f / nrOfElements;
+                            float percentPerFunctionOrClass = percentPerElement * 0.66666666f;
 
                             float percent = 33.0f;
                             float previousFilePercent = percent;
@@ -217,7 +217,7 @@ namespace Vector.CANalyzer.TypeLibGenerator
                                 assemblyGenerator.GenerateEnumerationTypes(libraryInfo);
                                 assemblyGenerator.GenerateCaplFunctionCalls(libraryInfo);
 
-                                percent += nrOfElementsPpercentFunctionsAndClasses * libraryInfo.CountTotal();
+                                percent += percentPerFunctionOrClass * libraryInfo.CountTotal();
 
                                 // only update for integer percent values (to avoid refresh overload)
                                 // or quit if file completed
@@ -409,7 +409,7 @@ namespace Vector.CANalyzer.TypeLibGenerator
             int nrOfFrames = 0;
 
             List<DBEVOrSignalInfo> environmentVariables = new List<DBEVOrSignalInfo>();
-            int nrOfVirtualEnvironments = 0;
+            int nrOfEnvironmentVariables = 0;
 
             List<DBValueTableInfo> valueTables = new List<DBValueTableInfo>();
             int nrOfValueTables = 0;
@@ -426,8 +426,8 @@ namespace Vector.CANalyzer.TypeLibGenerator
             AssemblyGenerator assemblyGenerator = CreateAssemblyGenerator(outputFile, DotNetVersion);
             try
             {
-                long discard = extractor.ExtractEthernetClusterInformation(ref ethernetClusterInfo);
-                if (discard < 0)
+                long extractionResult = extractor.ExtractEthernetClusterInformation(ref ethernetClusterInfo);
+                if (extractionResult < 0)
                 {
                     throw new GeneratorException("Internal error while processing database file " + fileName + "!");
                 }
@@ -435,15 +435,15 @@ namespace Vector.CANalyzer.TypeLibGenerator
                 AppChannel channelAssignment = database.ChannelAssignment;
                 bool isCANNetwork = channelAssignment.BusType == BusType.CAN;
                 // Extract Signal Information
-                discard = extractor.ExtractSignalInfos(isCANNetwork ? frames : null, signals);
+                extractionResult = extractor.ExtractSignalInfos(isCANNetwork ? frames : null, signals);
                 nrOfSignals = signals.Count;
                 nrOfFrames = frames.Count;
 
-                if (discard < 0)
+                if (extractionResult < 0)
                 {
                     throw new GeneratorException("Internal error while processing database file " + fileName + "!");
                 }
-                if (discard == 1)
+                if (extractionResult == 1)
                 {
                     string symbol = extractor.GetDuplicateSymbol();
                     string msg = "With the current namespace setting, the signal \n" + symbol + "\n would appear twice in the generated library for \n" + fileName + ".";
@@ -453,14 +453,14 @@ namespace Vector.CANalyzer.TypeLibGenerator
                 if (HasEnvironmentVariables())
                 {
                     // Extract EV Information
-                    discard = extractor.ExtractEVInfos(environmentVariables);
-                    nrOfVirtualEnvironments = environmentVariables.Count;
+                    extractionResult = extractor.ExtractEVInfos(environmentVariables);
+                    nrOfEnvironmentVariables = environmentVariables.Count;
 
-                    if (discard < 0)
+                    if (extractionResult < 0)
                     {
                         throw new GeneratorException("Internal error while processing database file " + fileName + "!");
                     }
-                    if (discard == 1)
+                    if (extractionResult == 1)
                     {
                         string symbol = extractor.GetDuplicateSymbol();
                         string msg = "With the current namespace setting, the environment variable \n" + symbol + "\n would appear twice in the generated library for \n" + fileName + ".";
@@ -487,12 +487,12 @@ namespace Vector.CANalyzer.TypeLibGenerator
                 }
 
                 // Extract Value Tables 
-                discard = extractor.ExtractValueTableInfos(valueTables, networkInfo.Count > 0 ? networkInfo[0].Alias : string.Empty);
-                if (discard < 0)
+                extractionResult = extractor.ExtractValueTableInfos(valueTables, networkInfo.Count > 0 ? networkInfo[0].Alias : string.Empty);
+                if (extractionResult < 0)
                 {
                     throw new GeneratorException("Internal error while processing database file " + fileName + "!");
                 }
-                if (discard == 1)
+                if (extractionResult == 1)
                 {
                     string symbol = extractor.GetDuplicateSymbol();
                     string msg = "With the current namespace setting, the value table \n" + symbol + "\n would appear twice in the generated library for \n" + fileName + ".";
@@ -500,15 +500,15 @@ namespace Vector.CANalyzer.TypeLibGenerator
                 }
                 nrOfValueTables = valueTables.Count;
 
-                if (discard < 0)
+                if (extractionResult < 0)
                 {
                     throw new GeneratorException("Internal error while processing database file " + fileName + "!");
                 }
 
                 // calculate progress percentage values
-                float totalElements = nrOfSignals + nrOfFrames + nrOfVirtualEnvironments + nrOfValueTables;
-                float nrOfElements = 100.0f / totalElements;
-                float nrOfElementsPpercentFunctionsAndClasses = nrOfElements * 0.66666666f;
+                float totalElements = nrOfSignals + nrOfFrames + nrOfEnvironmentVariables + nrOfValueTables;
+                float percentPerElement = 100.0f / totalElements;
+                float percentPerFunctionOrClass = percentPerElement * 0.66666666f;
 
                 float percent = 0;
                 float previousFilePercent = 0;
@@ -524,7 +524,7 @@ namespace Vector.CANalyzer.TypeLibGenerator
                     DBEVOrSignalInfo signal = signals[i];
                     assemblyGenerator.GenerateSignal(signal, networkInfo, specialExportModes);
 
-                    percent += nrOfElementsPpercentFunctionsAndClasses;
+                    percent += percentPerFunctionOrClass;
 
                     // only update for integer percent values (to avoid refresh overload)
                     // or quit if file completed
@@ -542,7 +542,7 @@ namespace Vector.CANalyzer.TypeLibGenerator
 
                     assemblyGenerator.GenerateFrame(frame, networkInfo, specialExportModes);
 
-                    percent += nrOfElementsPpercentFunctionsAndClasses;
+                    percent += percentPerFunctionOrClass;
 
                     // only update for integer percent values (to avoid refresh overload)
                     // or quit if file completed
@@ -554,13 +554,13 @@ namespace Vector.CANalyzer.TypeLibGenerator
                 }
 
                 // Generate EVs
-                for (int i = 0; i < nrOfVirtualEnvironments; i++)
+                for (int i = 0; i < nrOfEnvironmentVariables; i++)
                 {
                     DBEVOrSignalInfo ev = environmentVariables[i];
 
                     assemblyGenerator.GenerateEV(ev);
 
-                    percent += nrOfElementsPpercentFunctionsAndClasses;
+                    percent += percentPerFunctionOrClass;
 
                     // only update for integer percent values (to avoid refresh overload)
                     // or quit if file completed
@@ -578,7 +578,7 @@ namespace Vector.CANalyzer.TypeLibGenerator
 
                     assemblyGenerator.GenerateValueTable(valueTable);
 
-                    percent += nrOfElementsPpercentFunctionsAndClasses;
+                    percent += percentPerFunctionOrClass;
 
                     // only update for integer percent values (to avoid refresh overload)
                     // or quit if file completed

@@ -77,7 +77,7 @@ namespace Vector.CANalyzer.TypeLibGenerator
             return true;
         }
 
-        private static bool ContainsAmbigousSignals(List<SignalQualificationInfo> list, string dbName)
+        private static bool ContainsAmbiguousSignals(List<SignalQualificationInfo> list, string dbName)
         {
             return false;
         }
@@ -513,46 +513,46 @@ namespace Vector.CANalyzer.TypeLibGenerator
                 return 0;
             }
 
-            foreach (IEnvVar system in mDBHandle.EnvVars)
+            foreach (IEnvVar envVar in mDBHandle.EnvVars)
             {
-                int inumType = 0;
+                int type = 0;
 
-            	switch (system.DataType)
+            	switch (envVar.DataType)
             	{
 					case EnvVarDataType.Integer:
-            			inumType = 3;
+            			type = 3;
 						break;
 
 					case EnvVarDataType.Real:
-						inumType = 5;
+						type = 5;
 						break;
 
 					case EnvVarDataType.String:
-						inumType = 6;
+						type = 6;
 						break;
 					case EnvVarDataType.Data:
-						inumType = 7;
+						type = 7;
 						break;
 					default:
             			return -3;
             	}
 
-                string name1 = prefix + system.Name;
+                string envVarName = prefix + envVar.Name;
 
-                if (mNames.Contains(name1))
+                if (mNames.Contains(envVarName))
                 {
-                    mDuplicateSymbol = name1;
+                    mDuplicateSymbol = envVarName;
                     return 1; // duplicate Name
                 }
                 else
                 {
-                    mNames.Add(name1);
+                    mNames.Add(envVarName);
                 }
                 string id = "envvar://";
-                id += system.Name;
+                id += envVar.Name;
 
-                DBValueTableInfo valueTable = CreateValueTable(system.TextualEncodingAccess.TextualEncodings);
-                string sGeneratedValueTableName = system.TextualEncodingAccess.GeneratedValueTableName;
+                DBValueTableInfo valueTable = CreateValueTable(envVar.TextualEncodingAccess.TextualEncodings);
+                string sGeneratedValueTableName = envVar.TextualEncodingAccess.GeneratedValueTableName;
                 if (!mNames.Contains(sGeneratedValueTableName))
                 {
                     valueTable.Name = sGeneratedValueTableName;
@@ -563,7 +563,7 @@ namespace Vector.CANalyzer.TypeLibGenerator
                     valueTable.Name = null;
                 }
 
-                typeInfos.Add(new DBEVOrSignalInfo(name1, id, inumType, valueTable));
+                typeInfos.Add(new DBEVOrSignalInfo(envVarName, id, type, valueTable));
             }
 
             return 0;
@@ -945,7 +945,7 @@ namespace Vector.CANalyzer.TypeLibGenerator
             return 0;
         }
 
-        private ApplicationEndpoint ExtractApplicationEndpoint(IApplicationEndPoint iAep, bool isRecurisveCall)
+        private ApplicationEndpoint ExtractApplicationEndpoint(IApplicationEndPoint iAep, bool isRecursiveCall)
         {
             ApplicationEndpoint ret = null;
             if (IsKnownCOMdbLibObject(iAep))
@@ -995,7 +995,7 @@ namespace Vector.CANalyzer.TypeLibGenerator
                 RegisterCOMdbLibObject(iAep, ret);
             }
 
-            if (ret != null && !isRecurisveCall)
+            if (ret != null && !isRecursiveCall)
             {
                 // extract further information
                 foreach(var pdu in ExtractPDUs(iAep.RxEthernetPDUs))
