@@ -129,7 +129,7 @@ namespace Vector.CANalyzer.TypeLibGenerator
 
             var paramTypes = new Dictionary<string, Type>
                 {
-                    {"string", typeof (System.String)},
+                    {"string", typeof (String)},
                 };
             paramTypes.AddRange(types);
 
@@ -137,15 +137,15 @@ namespace Vector.CANalyzer.TypeLibGenerator
                 {
                     {"Int", typeof (Int16)},
                     {"Float", typeof (Double) },
-                    {"String", typeof (System.String)},
+                    {"String", typeof (String)},
                     {"Data", typeof (Int32)},
                 };
             var sysvarTypes = new Dictionary<string, Type>
                 {
-                    {"LongLong", typeof (System.String)},
-                    {"IntArray", typeof (System.String)},
-                    {"FloatArray", typeof (System.String)},
-                    {"VTS", typeof (System.String)},
+                    {"LongLong", typeof (String)},
+                    {"IntArray", typeof (String)},
+                    {"FloatArray", typeof (String)},
+                    {"VTS", typeof (String)},
                 };
             sysvarTypes.AddRange(varTypes);
 

@@ -110,7 +110,7 @@ namespace Vector.CANalyzer.TypeLibGenerator
 		#region Class methods
 
 		public GenerationParserException(int errors)
-            : base(String.Format(Vector.CANalyzer.TypeLibGenerator.StringResources.GenerationParserExceptionText, errors))
+            : base(String.Format(StringResources.GenerationParserExceptionText, errors))
 		{ }
 
 		private GenerationParserException()

@@ -27,7 +27,7 @@ namespace Vector.CANalyzer.TypeLibGenerator
 			bool valid = codeDomProvider.IsValidIdentifier(name);
 			if (!valid)
 			{
-				AppMessages.Instance.AddError(String.Format(Vector.CANalyzer.TypeLibGenerator.StringResources.NoValidIdentifier, name));
+				AppMessages.Instance.AddError(String.Format(StringResources.NoValidIdentifier, name));
 			}
 			return valid;
         }
@@ -46,11 +46,11 @@ namespace Vector.CANalyzer.TypeLibGenerator
                 {
                     if (currentToken == ns)
                     {
-						AppMessages.Instance.AddError(String.Format(Vector.CANalyzer.TypeLibGenerator.StringResources.NoValidIdentifier, currentToken));
+						AppMessages.Instance.AddError(String.Format(StringResources.NoValidIdentifier, currentToken));
 					}
                     else
                     {
-						AppMessages.Instance.AddError(String.Format(Vector.CANalyzer.TypeLibGenerator.StringResources.NoValidNamespaceIdentifier, currentToken, ns));
+						AppMessages.Instance.AddError(String.Format(StringResources.NoValidNamespaceIdentifier, currentToken, ns));
 					}
                     return false;
                 }

@@ -18,7 +18,7 @@ namespace Vector.CANalyzer.TypeLibGenerator
 		// Beim ersten öffnen einer Datenbank erzeugen wir ein DB-Handle:
         private IDatabase mDBHandle = null;
 
-        private System.Collections.Generic.List<string> mNames = new List<string>();
+        private List<string> mNames = new List<string>();
 
         private string mDuplicateSymbol = null;
         private string mCustomDBNetworkName = null;
@@ -37,7 +37,7 @@ namespace Vector.CANalyzer.TypeLibGenerator
 			}
         }
 
-        private static bool Disambiguate(System.Collections.Generic.List<SignalQualificationInfo> list, string dbName, ref string duplicateName)
+        private static bool Disambiguate(List<SignalQualificationInfo> list, string dbName, ref string duplicateName)
         {
             for (int i = 0; i < list.Count; i++) 
             {
@@ -82,7 +82,7 @@ namespace Vector.CANalyzer.TypeLibGenerator
             return false;
         }
 
-        private static void DuplicateInNamespaces(System.Collections.Generic.List<SignalQualificationInfo> list, System.Collections.Generic.List<DBValueTableInfo> valueTables)
+        private static void DuplicateInNamespaces(List<SignalQualificationInfo> list, List<DBValueTableInfo> valueTables)
         {
             List<SignalQualificationInfo> auxList = new List<SignalQualificationInfo>();
             foreach (SignalQualificationInfo info in list)
@@ -138,7 +138,7 @@ namespace Vector.CANalyzer.TypeLibGenerator
 
         private static DBValueTableInfo CreateValueTable(ITextualEncodingSet valueList)
         {
-            var dict = new System.Collections.Generic.Dictionary<string, ValueMapEntry>();
+            var dict = new Dictionary<string, ValueMapEntry>();
 
             // Erlaubte Identifier sind alle gültigen Identifier
             // in .NET SIL 2.0. Alle ungültigen Identifier werden verworfen.
@@ -294,7 +294,7 @@ namespace Vector.CANalyzer.TypeLibGenerator
             return null;
         }
 
-        public long ExtractSignalInfos(System.Collections.Generic.List<DBFrameInfo> fTypeInfos, System.Collections.Generic.List<DBEVOrSignalInfo> sTypeInfos)
+        public long ExtractSignalInfos(List<DBFrameInfo> fTypeInfos, List<DBEVOrSignalInfo> sTypeInfos)
         {
             if (mDBHandle == null)
             {
@@ -483,7 +483,7 @@ namespace Vector.CANalyzer.TypeLibGenerator
             return 0;
         }
 
-        public long ExtractEVInfos(System.Collections.Generic.List<DBEVOrSignalInfo> typeInfos)
+        public long ExtractEVInfos(List<DBEVOrSignalInfo> typeInfos)
         {
             if (mDBHandle == null)
             {
@@ -574,7 +574,7 @@ namespace Vector.CANalyzer.TypeLibGenerator
             return mDuplicateSymbol;
         }
 
-        public long ExtractValueTableInfos(System.Collections.Generic.List<DBValueTableInfo> infos, string networkName)
+        public long ExtractValueTableInfos(List<DBValueTableInfo> infos, string networkName)
         {
             if (mDBHandle == null)
             {
