@@ -500,11 +500,6 @@ namespace Vector.CANalyzer.TypeLibGenerator
                 }
                 nrOfValueTables = valueTables.Count;
 
-                if (extractionResult < 0)
-                {
-                    throw new GeneratorException("Internal error while processing database file " + fileName + "!");
-                }
-
                 // calculate progress percentage values
                 float totalElements = nrOfSignals + nrOfFrames + nrOfEnvironmentVariables + nrOfValueTables;
                 float percentPerElement = 100.0f / totalElements;
