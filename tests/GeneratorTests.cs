@@ -11,11 +11,11 @@ namespace TypeLibGenerator.Tests
     {
         private readonly Messages mMessages = new Messages();
 
-        private Assembly GenerateLibrary(string database, NamespaceMode mode, Generator generator = null)
+        private Assembly GenerateLibrary(string database, NamespaceMode mode, Generator generator = null, long channelMask = 1)
         {
             generator = generator ?? new Generator(mMessages);
             generator.NamespaceMode = mode;
-            Assert.Equal(GenerationResult.LibrariesGenerated, generator.GenerateTypeLibraries(new[] { Support.Database(database) }));
+            Assert.Equal(GenerationResult.LibrariesGenerated, generator.GenerateTypeLibraries(new[] { Support.Database(database, channelMask) }));
             return Support.Load(Path.ChangeExtension(database, ".dll"));
         }
 
@@ -63,12 +63,17 @@ namespace TypeLibGenerator.Tests
         [Fact]
         public void NetworkModesPutTheNetworkFirst()
         {
-            var generator = new Generator(mMessages);
-            generator.AddNetworkInfo(new AppChannel { BusType = BusType.CAN, ChannelMask = 1 }, "CAN1", "Powertrain");
-            Assembly library = GenerateLibrary(Support.CopyData("Engine.dbc"), NamespaceMode.NetworkAndMessageName, generator);
+            // the last channel: a new network name there generates the library again
+            string database = Support.CopyData("Engine.dbc");
+            foreach (string network in new[] { "Powertrain", "Body" })
+            {
+                var generator = new Generator(mMessages);
+                generator.AddNetworkInfo(new AppChannel { BusType = BusType.CAN, ChannelMask = 1L << 31 }, network, network);
+                Assembly library = GenerateLibrary(database, NamespaceMode.NetworkAndMessageName, generator, 1L << 31);
 
-            Assert.NotNull(library.GetType("Powertrain.EngineData.EngineSpeed"));
-            Assert.NotNull(library.GetType("Powertrain.Frames.EngineData"));
+                Assert.NotNull(library.GetType(network + ".EngineData.EngineSpeed"));
+                Assert.NotNull(library.GetType(network + ".Frames.EngineData"));
+            }
         }
 
         [Fact]

@@ -91,9 +91,9 @@ namespace TypeLibGenerator.Tests
             return type.GetField(name).GetValue(null);
         }
 
-        public static DatabaseInformation Database(string path)
+        public static DatabaseInformation Database(string path, long channelMask = 1)
         {
-            return new DatabaseInformation { File = path, OpenInfoString = path, ChannelAssignment = new AppChannel { BusType = BusType.CAN, ChannelMask = 1 } };
+            return new DatabaseInformation { File = path, OpenInfoString = path, ChannelAssignment = new AppChannel { BusType = BusType.CAN, ChannelMask = channelMask } };
         }
     }
 }

@@ -326,7 +326,7 @@ namespace Vector.CANalyzer.TypeLibGenerator
             AppChannel channel = new AppChannel();
             channel.BusType = database.ChannelAssignment.BusType;
 
-            for (int n = 1; n < BusChannelsMax.MaxChannelNo; n++)
+            for (int n = 1; n <= BusChannelsMax.MaxChannelNo; n++)
             {
                 // check channel mask
                 if ((database.ChannelAssignment.ChannelMask & (1L << (n - 1))) != 0)
