@@ -72,6 +72,19 @@ namespace TypeLibGenerator.Tests
 
             string unnamed = Support.WriteFile("Unnamed.xml", "<tclibrary><function /></tclibrary>");
             Assert.Contains("Parsing", Assert.Throws<GeneratorException>(() => GenerateLibrary(unnamed)).Message);
+
+            string badValue = Support.WriteFile("BadValue.xml",
+                "<tclibrary><enumeration name=\"E\" integral_type=\"long\"><element raw_value=\"0\">A</element><element raw_value=\"x\" /></enumeration></tclibrary>");
+            Assert.Contains("can not be converted", Assert.Throws<GeneratorException>(() => GenerateLibrary(badValue)).Message);
+        }
+
+        [Fact]
+        public void FunctionsWithUnsupportedParametersAreLeftOut()
+        {
+            string exportFile = Support.WriteFile("Vars.xml", "<tclibrary><function name=\"Set\"><parameter name=\"a\" type=\"long\" />" +
+                "<parameter name=\"v\" type=\"sysvar Struct\" /></function><function name=\"Get\" /></tclibrary>");
+            Assert.Null(GenerateLibrary(exportFile).GetType("Vars.Functions").GetMethod("Set"));
+            Assert.Contains(mMessages.Warnings, warning => warning.Contains("sysvar Struct"));
         }
     }
 }

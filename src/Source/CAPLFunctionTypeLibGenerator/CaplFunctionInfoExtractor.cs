@@ -239,6 +239,7 @@ namespace Vector.CANalyzer.TypeLibGenerator
                         else
                         {
                             AppMessages.Instance.AddWarning("Unsupported EnvironmentVariable Type: " + paramTypeString);
+                            functionInfo = null;
                         }
                     }
                     else if (paramTypeString.StartsWith("sysvar"))
@@ -253,6 +254,7 @@ namespace Vector.CANalyzer.TypeLibGenerator
                         else
                         {
                             AppMessages.Instance.AddWarning("Unsupported SystemVariable Type: " + paramTypeString);
+                            functionInfo = null;
                         }
                     }
                     else
@@ -338,7 +340,8 @@ namespace Vector.CANalyzer.TypeLibGenerator
 				{
 					String elemRawValString = reader.GetAttribute("raw_value");
 					//skip elem value part
-					String elementString = reader.ReadElementString();
+					bool isEmptyElement = reader.IsEmptyElement;
+					String elementString = isEmptyElement ? String.Empty : reader.ReadElementString();
 
 					if (elementString == null)
 					{
@@ -353,7 +356,7 @@ namespace Vector.CANalyzer.TypeLibGenerator
 					{
 						throw new GeneratorException("Enum type (" + elementString + ") value (" + elemRawValString + ") can not be converted.");
                     }
-                    if (reader.IsEmptyElement)
+                    if (isEmptyElement)
 					{
 						reader.Read();
 						reader.MoveToContent();
