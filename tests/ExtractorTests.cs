@@ -155,14 +155,15 @@ namespace TypeLibGenerator.Tests
         {
             string dbc = Support.WriteFile("Tables.dbc",
                 "BO_ 1 M: 1 Vector__XXX\n SG_ Gear : 0|8@1+ (1,0) [0|0] \"\" Vector__XXX\n" +
-                "VAL_TABLE_ VtSig_Gear 0 \"Neutral\" ;\nVAL_TABLE_ OnOff 1 \"On\" 0 \"Off\" ;\n");
+                "VAL_TABLE_ VtSig_Gear 0 \"Neutral\" ;\nVAL_TABLE_ VtSig_Gear 0 \"N\" ;\nVAL_TABLE_ VtSig_Gear 0 \"N\" ;\nVAL_TABLE_ OnOff 1 \"On\" 0 \"Off\" ;\n");
             VTypeInfoExtractor extractor = Open(dbc);
+            extractor.SetCustomDBNetworkName("Custom");
             Signals(extractor);
             var tables = new List<DBValueTableInfo>();
-            Assert.Equal(0, extractor.ExtractValueTableInfos(tables, ""));
+            Assert.Equal(0, extractor.ExtractValueTableInfos(tables, "Net"));
 
-            Assert.Equal(new[] { "ValueTables.VtSig_Gear", "OnOff" }, tables.Select(table => table.Name));
-            Assert.Equal(new[] { 1, 0 }, tables[1].EnumValues);
+            Assert.Equal(new[] { "ValueTables.VtSig_Gear", "Net.ValueTables.VtSig_Gear", "Net.Custom.ValueTables.VtSig_Gear", "OnOff" }, tables.Select(table => table.Name));
+            Assert.Equal(new[] { 1, 0 }, tables[3].EnumValues);
         }
 
         [Fact]

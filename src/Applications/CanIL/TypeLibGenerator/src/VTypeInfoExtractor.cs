@@ -598,7 +598,7 @@ namespace Vector.CANalyzer.TypeLibGenerator
                 string value = "ValueTables.";
                 // VTT-443: allow use of <networkname.valuetable> to prevent use of global value tables/envvars
                 // vttable could be "ValueTables.vtable", "<networkName>.ValueTables.vtable" or even "<networkName>.<custom dbnetwork name>.ValueTables.vtable"
-                string[] vttables = new string[3] { value, string.IsNullOrEmpty(networkName) ? value : networkName + "." + value, string.IsNullOrEmpty(networkName) ? networkName + "." + mCustomDBNetworkName + "." + value : mCustomDBNetworkName + "." + value };
+                string[] vttables = new string[3] { value, string.IsNullOrEmpty(networkName) ? value : networkName + "." + value, string.IsNullOrEmpty(networkName) ? mCustomDBNetworkName + "." + value : networkName + "." + mCustomDBNetworkName + "." + value };
                 bool bFound = !mNames.Contains(name);
                 for (int i = 0; !bFound && i < vttables.Length; i++)
                 {
